@@ -45,7 +45,7 @@ namespace MivoDex.Frontend
             };
         }
 
-        public async Task Login(string email, string password)
+        private async Task Login(string email, string password)
         {
             if (!await APIServices.Login(email, password))
             {
@@ -67,7 +67,7 @@ namespace MivoDex.Frontend
             await GoOnline();
         }
 
-        public async Task GoOnline()
+        private async Task GoOnline()
         {
             if (!await APIServices.CheckDevice())
             {
@@ -88,7 +88,7 @@ namespace MivoDex.Frontend
             timer.Start();
         }
 
-        public async Task Logout()
+        private async Task Logout()
         {
             await APIServices.Logout();
             timer.Stop();
