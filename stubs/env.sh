@@ -1,4 +1,4 @@
-# Sourced by stubs/start.sh and .ci/run: builds the native stand-ins (librpcrt4.so, libuser32.so), fills the stand-in
+# Sourced by stubs/start.sh and tests/run.sh: builds the native stand-ins (librpcrt4.so, libuser32.so), fills the stand-in
 # machine registry from this machine, installs the stand-in server, and points Mono at all of them.
 stubs=$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)
 gcc -shared -fPIC -o "$stubs/native/librpcrt4.so" "$stubs/native/rpcrt4.c" -luuid

@@ -18,6 +18,12 @@ const findUser = (userid) => users().find((u) => String(u.userid) === String(use
 const part = (value) => Buffer.from(JSON.stringify(value)).toString('base64url');
 const token = (userid, exp) =>
   [part({ alg: 'none', typ: 'JWT' }), part({ userid, exp }), crypto.randomBytes(16).toString('base64url')].join('.');
+const issueAccess = (userid) => {
+  const exp = Math.floor(Date.now() / 1000) + accessSeconds;
+  const accessToken = token(userid, exp);
+  accessTokens.set(accessToken, { userid, exp });
+  return accessToken;
+};
 const registered = (userid, { fingerprint, uuid }) =>
   devices.some((d) => String(d.userid) === String(userid) && d.fingerprint === fingerprint && d.uuid === uuid);
 
@@ -26,12 +32,9 @@ const routes = {
     if (!email || !password) return [400, { message: 'Email and password are required' }];
     const user = users().find((u) => u.email === email && u.password === password);
     if (!user) return [401, { message: 'Invalid email or password' }];
-    const exp = Math.floor(Date.now() / 1000) + accessSeconds;
-    const accessToken = token(user.userid, exp);
     const refreshToken = token(user.userid);
-    accessTokens.set(accessToken, { userid: user.userid, exp });
     refreshTokens.set(refreshToken, user.userid);
-    return [200, { accessToken, refreshToken }];
+    return [200, { accessToken: issueAccess(user.userid), refreshToken }];
   },
   'POST /api/device/register': (device) => {
     const user = findUser(device.userid);
@@ -54,10 +57,7 @@ const routes = {
     if (!refreshTokens.has(bearer)) return [401, { message: 'Unknown token' }];
     const userid = refreshTokens.get(bearer);
     if (findUser(userid)?.blocked) return [403, { message: 'User is blocked' }];
-    const exp = Math.floor(Date.now() / 1000) + accessSeconds;
-    const accessToken = token(userid, exp);
-    accessTokens.set(accessToken, { userid, exp });
-    return [200, { accessToken }];
+    return [200, { accessToken: issueAccess(userid) }];
   },
   'POST /device/logout': ({ userid }, bearer) => {
     if (!refreshTokens.has(bearer) || String(refreshTokens.get(bearer)) !== String(userid)) {
