@@ -20,12 +20,12 @@ namespace MivoDex.Backend
         private static Guid CreateUUID()
         {
             Guid guid;
-            int num = UuidCreateSequential(out guid);
+            int status = UuidCreateSequential(out guid);
             // Any nonzero status throws, including the local-only uniqueness status; only zero,
             // RPC_S_OK, counts as success.
-            if (num != 0)
+            if (status != 0)
             {
-                throw new ApplicationException("UuidCreateSequential failed: " + num);
+                throw new ApplicationException("UuidCreateSequential failed: " + status);
             }
             return guid;
         }
