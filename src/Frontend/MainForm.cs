@@ -84,8 +84,8 @@ namespace MivoDex.Frontend
                 var data = JObject.Parse(response.GetValue(0).GetRawText());
                 BeginInvoke(new Action(() => fileHandler.HandleChunk(data)));
             });
+            timer.Start(); // before the dot can turn green, so that a sign-out from then on stops it
             await socket.ConnectAsync();
-            timer.Start();
         }
 
         private async Task Logout()
